@@ -25,7 +25,7 @@ namespace VenaChraesV4ModelReplacement
             // tries again.
             if (MainAssetBundle == null)
             {
-                System.Console.WriteLine(GetAssemblyName() + "." + mainAssetBundleName);
+                Console.WriteLine(GetAssemblyName() + "." + mainAssetBundleName);
                 string bundleName = GetAssemblyName() + "." + mainAssetBundleName;
                 var executingAssembly = Assembly.GetExecutingAssembly();
                 using (Stream manifestResourceStream = executingAssembly.GetManifestResourceStream(bundleName))

@@ -62,7 +62,7 @@ namespace VenaChraesV4ModelReplacement
             var harmony = new HarmonyLib.Harmony("com.lorviria.venachraesv4");
             harmony.PatchAll();
 
-            Logger.LogInfo($"VenaChraes V2 is loaded!");
+            Logger.LogInfo("VenaChraes V2 is loaded!");
         }
     }
 }
